@@ -1,0 +1,15 @@
+using Microsoft.Phone.Controls;
+
+namespace MPAtool2.Views
+{
+    public partial class HowToPage : PhoneApplicationPage
+    {
+        /// <summary>
+        /// Static help page; all content comes from its XAML.
+        /// </summary>
+        public HowToPage()
+        {
+            InitializeComponent();
+        }
+    }
+}
