@@ -11,7 +11,6 @@ using MPAtool2.Localization;
 using Coding4Fun.Phone.Controls;
 using System.Windows.Controls;
 using System.Windows.Media;
-using MPAtool2.AppSettingsData;
 using System.IO.IsolatedStorage;
 
 namespace MPAtool2.ViewModel

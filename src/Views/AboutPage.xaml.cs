@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
+using System.Windows.Media.Imaging;
 using Microsoft.Phone.Controls;
 using System.Reflection;
 using Microsoft.Phone.Tasks;
@@ -46,7 +47,7 @@ namespace MPAtool2.Views
 
         private void ApplicationBarHowTo_Click(object sender, EventArgs e)
         {
-
+            NavigationService.Navigate(new Uri("/Views/HowToPage.xaml", UriKind.Relative));
         }
 
         private void ApplicationBarTwitter_Click(object sender, EventArgs e)
@@ -68,6 +69,16 @@ namespace MPAtool2.Views
         {
             webbrowser.Uri = new Uri("http://forum.xda-developers.com/showthread.php?t=1328730", UriKind.Absolute);
             webbrowser.Show();
+        }
+
+        /// <summary>
+        /// The tile shows the application's icon.
+        /// </summary>
+        private void CreateIcon()
+        {
+            BitmapImage icon = new BitmapImage();
+            icon.UriSource = new Uri("/ApplicationIcon.png", UriKind.Relative);
+            Tile.Source = icon;
         }
 
         /// <summary>
