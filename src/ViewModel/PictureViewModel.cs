@@ -149,10 +149,11 @@ namespace MPAtool2.ViewModel
 
 
             // If the full image is the preview and has already decoded (PixelHeight not 0), it is
-            // saved from memory with no download. No DownloadCompleted is raised on this path.
+            // saved from memory with no download.
             if (this.FullUri == this.PreviewUri && this.Bitmap.PixelHeight != 0 )
             {
                 this.SaveImageToIsoStore(this.Bitmap);
+                OnDownloadCompleted(new EventArgs());
                 return;
             }
 
