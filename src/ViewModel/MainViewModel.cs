@@ -209,6 +209,7 @@ namespace MPAtool2.ViewModel
             // Items are matched by exact path equality with the last-played image path. If several
             // items match, the last one wins.
             List<FileBrowserData.ImageItem> imageList = fileBrowserData.PictureList.ToList();
+            deletePicture = null;
 
             foreach (FileBrowserData.ImageItem i in imageList)
             {
@@ -217,8 +218,8 @@ namespace MPAtool2.ViewModel
                     deletePicture = i;
                 }
             }
-            // The prompt opens only when deletePicture holds an item. Nothing is deleted until the
-            // user confirms there.
+            // The prompt opens only when a picture matches. Nothing is deleted until the user
+            // confirms there.
             if (deletePicture != null)
             {
                 DeleteSelectedImage();
