@@ -46,6 +46,8 @@ namespace MPAtool2.Tests
 
         public static IList<string> Requests { get { return Server.Requests; } }
 
+        public static string WebFolder { get { return Server.Folder; } }
+
         public static IsolatedStorageFile Store { get { return IsolatedStorageFile.GetUserStoreForApplication(); } }
 
         public static ViewModel.MainViewModel ViewModel { get { return (ViewModel.MainViewModel)App.Current.Resources["MainViewModelDataSource"]; } }
