@@ -146,9 +146,6 @@ namespace Coding4Fun.Phone.Controls
 
     public class PopUpEventArgs<T, TPopUpResult> : EventArgs
     {
-        public T Result { get; set; }
-
-        public TPopUpResult PopUpResult { get; set; }
     }
 
     /// <summary>
@@ -180,8 +177,6 @@ namespace Coding4Fun.Phone.Controls
 
         public bool IsCancelVisible { get; set; }
 
-        public event EventHandler<PopUpEventArgs<string, PopUpResult>> Completed;
-
         public void Show()
         {
             PhoneHost.Current.Popups.Add(this);
@@ -195,10 +190,6 @@ namespace Coding4Fun.Phone.Controls
         public void OnCompleted(PopUpEventArgs<string, PopUpResult> result)
         {
             Hide();
-            if (Completed != null)
-            {
-                Completed(this, result);
-            }
         }
 
         internal override string ScreenText { get { return "--- " + Title + " ---"; } }
@@ -250,17 +241,8 @@ namespace BindableAppBar
     /// <summary>
     /// The page's application bar; its buttons are shown on the last line of the screen.
     /// </summary>
-    [ContentProperty("Buttons")]
-    public class BindableApplicationBar : FrameworkElement
+    public class BindableApplicationBar : Panel
     {
-        public BindableApplicationBar()
-        {
-            Buttons = new UIElementCollection(this);
-        }
-
-        public UIElementCollection Buttons { get; private set; }
-
-        internal override IEnumerable<UIElement> LogicalChildren { get { return Buttons; } }
     }
 
     /// <summary>
@@ -273,7 +255,5 @@ namespace BindableAppBar
             get { return ContentText; }
             set { Content = value; }
         }
-
-        public Uri IconUri { get; set; }
     }
 }

@@ -308,7 +308,6 @@ namespace Microsoft.Phone.Tasks
     public class PhotoResult : TaskEventArgs
     {
         public Stream ChosenPhoto { get; set; }
-        public string OriginalFileName { get; set; }
     }
 
     /// <summary>
@@ -330,7 +329,7 @@ namespace Microsoft.Phone.Tasks
                 var result = new PhotoResult { TaskResult = TaskResult.Cancel };
                 if (!string.IsNullOrEmpty(path))
                 {
-                    result = new PhotoResult { TaskResult = TaskResult.OK, ChosenPhoto = File.OpenRead(path), OriginalFileName = path };
+                    result = new PhotoResult { TaskResult = TaskResult.OK, ChosenPhoto = File.OpenRead(path) };
                 }
                 if (Completed != null)
                 {

@@ -4,7 +4,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Resources;
 using PhoneStandIn;
@@ -43,7 +42,7 @@ namespace System.Windows
             {
                 return null;
             }
-            return new StreamResourceInfo(File.OpenRead(path), null);
+            return new StreamResourceInfo(File.OpenRead(path));
         }
 
         public static void LoadComponent(object component, Uri resourceLocator)
@@ -101,7 +100,6 @@ namespace System.Windows
                 object value;
                 return TryGetValue(key, out value) ? value : null;
             }
-            set { base[key] = value; }
         }
     }
 
@@ -243,8 +241,6 @@ namespace System.Windows
             MaxHeight = double.PositiveInfinity;
         }
 
-        public string Name { get; set; }
-
         public ResourceDictionary Resources { get; private set; }
 
         public Thickness Margin { get; set; }
@@ -374,15 +370,12 @@ namespace System.Windows.Resources
 {
     public class StreamResourceInfo
     {
-        public StreamResourceInfo(Stream stream, string contentType)
+        public StreamResourceInfo(Stream stream)
         {
             Stream = stream;
-            ContentType = contentType;
         }
 
         public Stream Stream { get; private set; }
-
-        public string ContentType { get; private set; }
     }
 }
 
