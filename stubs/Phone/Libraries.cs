@@ -110,23 +110,15 @@ namespace Microsoft.Phone.Controls
                 {
                     continue;
                 }
-                children.Add(Show(GroupHeaderTemplate, group));
+                children.Add(Show(group, GroupHeaderTemplate));
                 foreach (object item in group)
                 {
-                    UIElement entry = Show(ItemTemplate, item);
+                    UIElement entry = Show(item, ItemTemplate);
                     children.Add(entry);
                     entries.Add(entry);
                     entryItems.Add(item);
                 }
             }
-        }
-
-        private UIElement Show(DataTemplate template, object item)
-        {
-            FrameworkElement element = template.LoadContent();
-            element.DataContext = item;
-            element.Parent = this;
-            return element;
         }
 
         internal override IEnumerable<UIElement> LogicalChildren { get { return children; } }
@@ -153,24 +145,14 @@ namespace Coding4Fun.Phone.Controls
     /// on the screen, and taps reach it first.
     /// </summary>
     [ContentProperty("Body")]
-    public class CustomPrompt : Control
+    public class CustomPrompt : ContentControl
     {
-        private object body;
-
         public string Title { get; set; }
 
         public object Body
         {
-            get { return body; }
-            set
-            {
-                body = value;
-                FrameworkElement element = value as FrameworkElement;
-                if (element != null)
-                {
-                    element.Parent = this;
-                }
-            }
+            get { return Content; }
+            set { Content = value; }
         }
 
         public bool IsOkVisible { get; set; }
@@ -193,17 +175,6 @@ namespace Coding4Fun.Phone.Controls
         }
 
         internal override string ScreenText { get { return "--- " + Title + " ---"; } }
-
-        internal override IEnumerable<UIElement> LogicalChildren
-        {
-            get
-            {
-                if (body is UIElement)
-                {
-                    yield return (UIElement)body;
-                }
-            }
-        }
     }
 
     public class RoundButton : Button

@@ -347,15 +347,23 @@ namespace System.Windows.Controls
             containers.Clear();
             foreach (object item in Items)
             {
-                FrameworkElement container = item as FrameworkElement;
-                if (container == null)
-                {
-                    container = itemTemplate != null ? itemTemplate.LoadContent() : new TextBlock { Text = item.ToString() };
-                    container.DataContext = item;
-                }
-                container.Parent = this;
-                containers.Add(container);
+                containers.Add(Show(item, itemTemplate));
             }
+        }
+
+        /// <summary>
+        /// An element item shows itself; another one through the template, or as its text.
+        /// </summary>
+        internal UIElement Show(object item, DataTemplate template)
+        {
+            FrameworkElement container = item as FrameworkElement;
+            if (container == null)
+            {
+                container = template != null ? template.LoadContent() : new TextBlock { Text = item.ToString() };
+                container.DataContext = item;
+            }
+            container.Parent = this;
+            return container;
         }
 
         internal override IEnumerable<UIElement> LogicalChildren { get { return containers; } }
