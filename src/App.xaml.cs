@@ -117,6 +117,7 @@ namespace MPAtool2
                         // Only the first line of the response is used, and it is also shown to the
                         // user in front of the prompt text.
                         string webVersion = stream.ReadLine();
+                        stream.Close();
 
 
                         // This is a plain string comparison, so any first line other than the

@@ -43,6 +43,7 @@ namespace MPAtool2
                                 fileStream.Write(buffer, 0, length);
                             }
                         }
+                        sri.Stream.Close();
                     }
                 }
             }

@@ -64,13 +64,13 @@ namespace MPAtool2.Tests
         }
 
         [Fact]
-        public void ArtistWithoutPictureIsPassedOverAndTheRunCompletesWithoutThumbnails()
+        public void ArtistsWithoutPictureArePassedOverAndTheRunCompletesWithoutThumbnails()
         {
             using (var phone = new PhoneSession())
             {
-                PhoneSession.Music("Alpha", "Beta", "Gamma");
-                phone.Pictures("Alpha", 300, 600);
-                phone.Pictures("Gamma", 300, 600);
+                PhoneSession.Music("Alpha", "Beta", "Gamma", "Delta");
+                phone.Pictures("Beta", 300, 600);
+                phone.Pictures("Delta", 300, 600);
                 phone.Start("cancel");
                 new AppSettings().ThumbnailPreviewSetting = false;
                 phone.Act("tap Auto attach");
@@ -78,6 +78,21 @@ namespace MPAtool2.Tests
 
                 Assert.Equal(2, PhoneSession.DummyTracks().Length);
                 Assert.Contains("--- Attachment completed ---", phone.Screen);
+            }
+        }
+
+        [Fact]
+        public void RunOnAnEmptyLibraryCompletesAtOnce()
+        {
+            using (var phone = new PhoneSession())
+            {
+                PhoneSession.Music();
+                phone.Start("cancel");
+                phone.Act("tap Auto attach");
+                phone.Act("tap start");
+
+                Assert.Contains("--- Attachment completed ---", phone.Screen);
+                Assert.False(PhoneSession.ViewModel.IsAttaching);
             }
         }
     }

@@ -48,6 +48,8 @@ namespace MPAtool2.Tests
         {
             using (PhoneSession phone = StartWithPictures())
             {
+                phone.Act("back");
+                phone.Act("tap Delete pictures");
                 phone.Act("tap delete all", "cancel");
                 Assert.Equal(3, PhoneSession.AttachedPictures().Length);
 

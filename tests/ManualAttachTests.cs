@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows.Input;
@@ -79,7 +80,7 @@ namespace MPAtool2.Tests
         }
 
         [Fact]
-        public void ArtistsGroupUnderTheirLatinLetterADigitOrOther()
+        public void ArtistsGroupUnderTheirLetterADigitOrOther()
         {
             var artists = new ObservableCollection<ArtistViewModel>(
                 new[] { "beta", "Abba", "2raumwohnung", "Ärzte", "Zed" }.Select(name => new ArtistViewModel { Name = name }));
@@ -92,6 +93,18 @@ namespace MPAtool2.Tests
             Assert.Equal("beta", groups[2].Single().Name);
             Assert.Equal("Zed", groups[26].Single().Name);
             Assert.Equal("Ärzte", groups[27].Single().Name);
+
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("ru-RU");
+            try
+            {
+                Assert.Equal("я", new ArtistViewModel { Name = "Ядро" }.Key);
+                Assert.Equal("@", new ArtistViewModel { Name = "Ärzte" }.Key);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]
@@ -102,7 +115,7 @@ namespace MPAtool2.Tests
                 phone.WebFile("ws.audioscrobbler.com/2.0/artist/Feed/images.rss",
                     "<rss xmlns:media=\"http://search.yahoo.com/mrss/\"><channel>"
                     + "<item><media:thumbnail url=\"http://pictures.example/lone.jpg\"/></item>"
-                    + "<item><media:content url=\"http://pictures.example/full.jpg\" width=\"500\" height=\"1000\"/>"
+                    + "<item><media:content url=\"http://pictures.example/full.jpg\" width=\"1000\" height=\"500\"/>"
                     + "<media:thumbnail url=\"http://pictures.example/thumbnail.jpg\"/></item>"
                     + "</channel></rss>");
                 phone.Start("cancel");
@@ -112,7 +125,7 @@ namespace MPAtool2.Tests
                 PictureViewModel picture = Assert.Single(artist.PicturesList);
                 Assert.Equal("http://pictures.example/thumbnail.jpg", picture.PreviewUri.AbsoluteUri);
                 Assert.Equal("http://pictures.example/full.jpg", picture.FullUri.AbsoluteUri);
-                Assert.Equal(960, picture.RectangleHeight);
+                Assert.Equal(240, picture.RectangleHeight);
                 Assert.Same(picture, artist.selectedPicture);
 
                 new AppSettings().ThumbnailPreviewSetting = false;

@@ -67,10 +67,10 @@ namespace MPAtool2.Tests
             Assert.Equal(true, new BooleanToOnOffConverter().ConvertBack("On", null, null, Culture));
             Assert.Equal(true, new BooleanToOnOffConverter().ConvertBack("Off", null, "True", Culture));
 
-            Assert.Equal(1, new BooleanToOpacityConverter().Convert(true, null, null, Culture));
+            Assert.Equal(1.0, new BooleanToOpacityConverter().Convert(true, null, null, Culture));
             Assert.Equal(0.5, new BooleanToOpacityConverter().Convert(true, null, "True", Culture));
-            Assert.Equal(true, new BooleanToOpacityConverter().ConvertBack(0, null, null, Culture));
-            Assert.Equal(false, new BooleanToOpacityConverter().ConvertBack(0, null, true, Culture));
+            Assert.Equal(true, new BooleanToOpacityConverter().ConvertBack(1.0, null, null, Culture));
+            Assert.Equal(false, new BooleanToOpacityConverter().ConvertBack(1.0, null, "True", Culture));
         }
 
         [Fact]

@@ -34,22 +34,19 @@ namespace MPAtool2.Converter
 
             if (boolValue)
             {
-                // Returns an int for true and a double for false, so the target must accept both.
-                return 1;
+                return 1.0;
             }
             return 0.5;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // Only int input below 1 gives true; a double opacity always yields false before the
-            // parameter is applied.
-            bool result = (value is int) && ((int)value < 1);
+            // Full opacity gives true, anything else false, before the parameter is applied.
+            bool result = (value is double) && ((double)value >= 1);
             if (parameter != null)
             {
-                // Unlike Convert, the parameter here is cast directly to bool, so a string
-                // parameter throws.
-                if ((bool)parameter)
+                // As in Convert, the parameter must be a string that bool.Parse accepts.
+                if (bool.Parse((string)parameter))
                 {
                     result = !result;
                 }

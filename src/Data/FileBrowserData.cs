@@ -131,8 +131,9 @@ namespace MPAtool2.Data
                     {
                         fileStream.Write(imgBuffer, 0, l);
                     }
-                    // The stream is still open and positioned at its end after writing; the bitmap
-                    // is read from this stream before it is disposed.
+                    // The stream is still open after writing; the bitmap is read from its start
+                    // before it is disposed.
+                    fileStream.Position = 0;
                     image.SetSource(fileStream);
                     file.Close();
                 }

@@ -52,12 +52,9 @@ namespace MPAtool2.ViewModel
                       {
                           KeyValue = "#";
                       }
-                      else if (System.Globalization.CultureInfo.CurrentCulture.Name == "ru-RU")
+                      else if (System.Globalization.CultureInfo.CurrentCulture.Name == "ru-RU" && _key >= '\u0430' && _key <= '\u044F')
                       {
-                          if (_key >= '\u0430' && _key <= '\u044F')
-                          {
-                              KeyValue = _key.ToString();
-                          }
+                          KeyValue = _key.ToString();
                       }
                       else
                       {
@@ -207,18 +204,17 @@ namespace MPAtool2.ViewModel
                     foreach (var item in descendants)
                     {
                         // The content and thumbnail elements are in the Media RSS namespace; an
-                        // item without content is skipped.
+                        // item without content or thumbnail is skipped.
                         XElement imageContent = item.Descendants(XName.Get("content", "http://search.yahoo.com/mrss/")).SingleOrDefault();
                         XElement thumbContent = item.Descendants(XName.Get("thumbnail", "http://search.yahoo.com/mrss/")).SingleOrDefault();
-                        if (imageContent != null)
+                        if (imageContent != null && thumbContent != null)
                         {
                             string fullUri = imageContent.Attribute(XName.Get("url")).Value;
                             string thumbnailUri = thumbContent.Attribute(XName.Get("url")).Value;
                             int imgWidth = Convert.ToInt32(imageContent.Attribute(XName.Get("width")).Value);
                             int imgHeight = Convert.ToInt32(imageContent.Attribute(XName.Get("height")).Value);
-                            // Integer division: 500x1000 gives 2, 1000x500 gives 0, so landscape
-                            // pictures get a height of 0.
-                            int scaleFactor = imgHeight / imgWidth;
+                            // Height over width: 500x1000 gives 2, 1000x500 gives 0.5.
+                            double scaleFactor = (double)imgHeight / imgWidth;
                             string previewUri;
 
                             if (appsettings.ThumbnailPreviewSetting) 
@@ -235,9 +231,9 @@ namespace MPAtool2.ViewModel
                             picItem.PreviewUri = new Uri(previewUri);
                             picItem.FullUri = new Uri(fullUri);
                             picItem.ThumbnailUri = new Uri(thumbnailUri);
-                            // Height follows from a 480 pixel display width times the whole-number
-                            // ratio, e.g. 2 * 480 = 960.
-                            picItem.RectangleHeight = scaleFactor * 480;
+                            // Height follows from a 480 pixel display width times the ratio, e.g.
+                            // 2 * 480 = 960 and 0.5 * 480 = 240.
+                            picItem.RectangleHeight = (int)(scaleFactor * 480);
 
                             PicturesList.Add(picItem);
 

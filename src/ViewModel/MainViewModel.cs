@@ -276,9 +276,11 @@ namespace MPAtool2.ViewModel
             // list.
             attacher.AttachCompleted += (sender, e) => this.OnAttachCompleted(data);
 
-            //only if there is a picture, the first with a picture will attach
-            if (data.ArtistListTemp[attachIndex].selectedPicture != null)
+            //only if there is a picture, the first with a picture will attach; else the run goes on
+            if (attachIndexMax > 0 && data.ArtistListTemp[attachIndex].selectedPicture != null)
                 attacher.StartAttach(data.ArtistListTemp[attachIndex].selectedPicture);
+            else
+                this.OnAttachCompleted(data);
             
         }
 
@@ -346,7 +348,8 @@ namespace MPAtool2.ViewModel
                 
                 
                 autoAttachCompletedNotification.Body = panel;
-                autoAttachCompletedNotification.Show();
+                if (settings.ShowDonePrompt)
+                    autoAttachCompletedNotification.Show();
             }
         }
 

@@ -243,8 +243,9 @@ namespace MPAtool2.ViewModel
             // Writes a JPEG at the rendered size, with CompressionSetting as the quality (0–100)
             // and orientation 0.
             target.SaveJpeg(outFile, target.PixelWidth, target.PixelHeight, 0, compression );
-            // Bitmap is reloaded from the saved file, so it shows the scaled, compressed result
-            // rather than the source.
+            // Bitmap is reloaded from the start of the saved file, so it shows the scaled,
+            // compressed result rather than the source.
+            outFile.Position = 0;
             this.Bitmap.SetSource(outFile);
 
             this.IsFullLoaded = true;

@@ -63,6 +63,12 @@ namespace MPAtool2.Views
 
         private void ShowDeletPrompt()
         {
+            // A prompt closed with the back key still holds the body; it is released first.
+            if (deletePrompt != null)
+            {
+                deletePrompt.Body = null;
+            }
+
             // A new prompt is built each time; its title and body are borrowed from the template
             // declared in the page.
             deletePrompt = new Coding4Fun.Phone.Controls.CustomPrompt();
@@ -70,8 +76,8 @@ namespace MPAtool2.Views
             deletePrompt.IsCancelVisible = false;
             deletePrompt.IsOkVisible = false;
 
-            // The body is detached again on close, because the same template content cannot sit in
-            // two prompts at once.
+            // The body is detached again on close or before the next prompt, because the same
+            // template content cannot sit in two prompts at once.
             deletePrompt.Body = deletePromptTemplate.Body;
             deletePrompt.Show();
         }

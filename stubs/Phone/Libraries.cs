@@ -6,6 +6,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -149,10 +150,22 @@ namespace Coding4Fun.Phone.Controls
     {
         public string Title { get; set; }
 
+        // The prompt that shows each body: an element shows in one place only, until that prompt
+        // lets it go.
+        private static readonly ConditionalWeakTable<object, CustomPrompt> Presenters = new ConditionalWeakTable<object, CustomPrompt>();
+
         public object Body
         {
             get { return Content; }
-            set { Content = value; }
+            set
+            {
+                CustomPrompt presenter;
+                if (Content != null && Presenters.TryGetValue(Content, out presenter) && presenter == this)
+                {
+                    Presenters.Remove(Content);
+                }
+                Content = value;
+            }
         }
 
         public bool IsOkVisible { get; set; }
@@ -161,6 +174,15 @@ namespace Coding4Fun.Phone.Controls
 
         public void Show()
         {
+            CustomPrompt presenter;
+            if (Body is UIElement)
+            {
+                if (Presenters.TryGetValue(Body, out presenter) && presenter != this)
+                {
+                    throw new InvalidOperationException("Element is already the child of another element.");
+                }
+                Presenters.AddOrUpdate(Body, this);
+            }
             PhoneHost.Current.Popups.Add(this);
         }
 

@@ -32,16 +32,18 @@ namespace System.Windows.Media.Imaging
         public int PixelHeight { get { return Pixels == null ? 0 : Pixels.Height; } }
 
         /// <summary>
-        /// Decodes the whole stream from its start, wherever it stands.
+        /// Decodes the stream from where it stands, as the phone does. It is read piece by piece:
+        /// CopyTo on a file stream just written to can start over at the file's beginning.
         /// </summary>
         public void SetSource(Stream streamSource)
         {
-            if (streamSource.CanSeek)
-            {
-                streamSource.Position = 0;
-            }
             var data = new MemoryStream();
-            streamSource.CopyTo(data);
+            var buffer = new byte[81920];
+            int length;
+            while ((length = streamSource.Read(buffer, 0, buffer.Length)) > 0)
+            {
+                data.Write(buffer, 0, length);
+            }
             data.Position = 0;
             SKBitmap bitmap = SKBitmap.Decode(data);
             if (bitmap == null)
