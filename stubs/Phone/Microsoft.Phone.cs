@@ -170,8 +170,7 @@ namespace Microsoft.Phone.Controls
         {
             PhoneHost.Current.Post(() =>
             {
-                JournalEntry entry = backStack[backStack.Count - 1];
-                backStack.RemoveAt(backStack.Count - 1);
+                JournalEntry entry = RemoveBackEntry();
                 Show(entry.Page, entry.Source);
             });
         }

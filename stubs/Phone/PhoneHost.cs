@@ -212,12 +212,7 @@ namespace PhoneStandIn
         /// </summary>
         private static IEnumerable<string> Texts(UIElement element)
         {
-            if (element.Visibility == Visibility.Collapsed)
-            {
-                return new string[0];
-            }
-            return new[] { element.ScreenText }.Where(text => !string.IsNullOrEmpty(text))
-                .Concat(element.LogicalChildren.SelectMany(Texts));
+            return Descendants(element).Select(shown => shown.ScreenText).Where(text => !string.IsNullOrEmpty(text));
         }
 
         /// <summary>
