@@ -102,8 +102,8 @@ namespace MPAtool2
                 updateChecker.OpenReadCompleted += (s, e) =>
                 {
 
-                    string thisvar = Assembly.GetExecutingAssembly().FullName;
-                    var thisVersionWPart = thisvar.Split('=')[1];
+                    string assemblyName = Assembly.GetExecutingAssembly().FullName;
+                    var thisVersionWPart = assemblyName.Split('=')[1];
                     var thisVersion = thisVersionWPart.Split(',')[0];
                     //further transition to MAJOR.MINOR.BUILD
                     string thisVersionFinal = thisVersion.Split('.')[0] + "." + thisVersion.Split('.')[1] + "." + thisVersion.Split('.')[2];

@@ -79,7 +79,7 @@ namespace MPAtool2
         /// </summary>
         public List<FileSystemEntry> GetFilesWithTypeXFromFolder(Folder folder, string _extension)
         {
-           List<FileSystemEntry> mp3Files = new List<FileSystemEntry>();
+           List<FileSystemEntry> foundFiles = new List<FileSystemEntry>();
        
             foreach(FileSystemEntry item in folder.GetSubItems())
             {
@@ -93,7 +93,7 @@ namespace MPAtool2
 
                     foreach (FileSystemEntry file in filesInSubFolder)
                     {
-                        mp3Files.Add(file);
+                        foundFiles.Add(file);
                     }
 
 
@@ -102,12 +102,12 @@ namespace MPAtool2
                 {
                     if (item.Path.Contains(_extension))
                     {
-                       mp3Files.Add(item);
+                       foundFiles.Add(item);
                     }
                 }
             }
 
-            return mp3Files;
+            return foundFiles;
            
         }
 

@@ -63,25 +63,25 @@ namespace MPAtool2.Data
         /// </summary>
         public ObservableCollection<ArtistViewModel> LoadArtists()
         {
-            ObservableCollection<ArtistViewModel> tmp = new ObservableCollection<ArtistViewModel>();
+            ObservableCollection<ArtistViewModel> artists = new ObservableCollection<ArtistViewModel>();
 
             MediaLibrary library = new MediaLibrary();
-            foreach (Artist tmp2 in library.Artists)
+            foreach (Artist artist in library.Artists)
             {
-                ArtistViewModel tmp3 = new ArtistViewModel();
-                tmp3.Name = tmp2.Name;
-                tmp3.SearchName = tmp2.Name;
+                ArtistViewModel artistItem = new ArtistViewModel();
+                artistItem.Name = artist.Name;
+                artistItem.SearchName = artist.Name;
                 // "...dummy" is the title, album and album artist the attacher gives its
                 // placeholder tracks, so it is not a real artist.
-                if (tmp3.Name != "...dummy")
+                if (artistItem.Name != "...dummy")
                 { 
-                    tmp.Add(tmp3); 
+                    artists.Add(artistItem); 
                 }
             }
 
             this.IsArtistsLoaded = true;
 
-            return tmp;
+            return artists;
         }
 
         /// <summary>

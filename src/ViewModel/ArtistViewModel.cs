@@ -172,19 +172,19 @@ namespace MPAtool2.ViewModel
         {
             PicturesList.Clear();
             picCount = 0;
-            string HTTPSUri = "";
+            string httpsSuffix = "";
 
             AppSettings appsettings = new AppSettings();
             // The HTTPS setting only adds an "s" to the scheme, so both forms share the rest of
             // the address.
             if (appsettings.HTTPSSetting)
-                HTTPSUri = "s";
+                httpsSuffix = "s";
 
             // The handler is attached for each request and removed again when the request
             // completes, so each download runs it exactly once.
             webClient.DownloadStringCompleted += new DownloadStringCompletedEventHandler(webClient_DownloadCompleted);
             // SearchName goes into the path unescaped, so it is used as given.
-            webClient.DownloadStringAsync(new Uri("http"+ HTTPSUri + "://ws.audioscrobbler.com/2.0/artist/" + SearchName + "/images.rss"));
+            webClient.DownloadStringAsync(new Uri("http"+ httpsSuffix + "://ws.audioscrobbler.com/2.0/artist/" + SearchName + "/images.rss"));
         }
 
         void webClient_DownloadCompleted(object sender, DownloadStringCompletedEventArgs e)

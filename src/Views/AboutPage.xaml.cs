@@ -22,15 +22,15 @@ namespace MPAtool2.Views
             webbrowser = new WebBrowserTask();
             CreateIcon();
 
-            string test = Assembly.GetExecutingAssembly().FullName;
+            string assemblyName = Assembly.GetExecutingAssembly().FullName;
 
             // Extracting version information
-            string tmp, tmpversion;
-            tmp = (test.Split('=')[1]).Split(',')[0];
-            tmpversion = (tmp.Split('.')[0]) + "." + (tmp.Split('.')[1]) + "." + (tmp.Split('.')[2]); // cut off "revision"
+            string version, shortVersion;
+            version = (assemblyName.Split('=')[1]).Split(',')[0];
+            shortVersion = (version.Split('.')[0]) + "." + (version.Split('.')[1]) + "." + (version.Split('.')[2]); // cut off "revision"
 
-            Tile.Title = "Beta " + tmpversion;
-            VersionLabel.Text = "Version " + tmpversion;
+            Tile.Title = "Beta " + shortVersion;
+            VersionLabel.Text = "Version " + shortVersion;
         }
 
         private void DonateButton_Click(object sender, RoutedEventArgs e)
