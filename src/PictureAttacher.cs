@@ -78,11 +78,9 @@ namespace MPAtool2
 
             try
             {
-                string album = pvm.ArtistName;
-
                 //empty tag-placeholders will be filled with dummys
-                intrfc.AddMusicToZuneLibrary("dummy.mp3", Convert.ToInt32((filename.Split('d')[1]).Split('.')[0].ToString()), "...dummy",
-                    30000, album, " dummy" + Convert.ToInt32((filename.Split('d')[1]).Split('.')[0].ToString()).ToString(), "...dummy", "...dummy", "2011-01-01",
+                intrfc.AddMusicToZuneLibrary("dummy.mp3", Convert.ToInt32((filename.Split('d')[1]).Split('.')[0]), "...dummy",
+                    30000, pvm.ArtistName, " dummy" + Convert.ToInt32((filename.Split('d')[1]).Split('.')[0]).ToString(), "...dummy", "...dummy", "2011-01-01",
                     "dummycover.jpg", filename, filename);
             }
             catch (Exception ex)

@@ -35,7 +35,6 @@ namespace MPAtool2.Data
                 if (this.ArtistListValue == value)
                     return;
 
-                var oldValue = this.ArtistListValue;                
                 this.ArtistListValue = value;
                 this.OnPropertyChanged("ArtistList");
             }

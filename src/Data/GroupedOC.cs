@@ -44,8 +44,7 @@ namespace MPAtool2.Data
         {
             ObservableCollection<GroupedOC<ArtistViewModel>> list = new ObservableCollection<GroupedOC<ArtistViewModel>>(); // A new <List> of out custom Observable collection type.
 
-            var con = InitialArtistsList;
-            var query = (from i in con
+            var query = (from i in InitialArtistsList
                          orderby i.Name ascending
                          select i).ToList();
 
@@ -60,7 +59,7 @@ namespace MPAtool2.Data
 
             foreach (char c in alphabet) // For each title make a new Grouped Observable Collection, then add the contents to that oc.
             {
-                GroupedOC<ArtistViewModel> g = new GroupedOC<ArtistViewModel>("" + (char)c);
+                GroupedOC<ArtistViewModel> g = new GroupedOC<ArtistViewModel>("" + c);
                 var query2 = (from i in query
                               where i.Key == c.ToString()
                               select i).ToList();

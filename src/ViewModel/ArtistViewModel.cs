@@ -302,13 +302,12 @@ namespace MPAtool2.ViewModel
 
         private char GetJapaneseGroupChar(char _key)
         {
-            int code = (int)_key;  // ひらがな
+            int code = _key;  // ひらがな
             // Shifting a Hiragana code point by 0x60 gives the matching Katakana one, so both
             // scripts group together.
             if (code >= 0x3040 && code <= 0x309F)
             {
-                int _code = code + 0x60;
-                return (char)_code;
+                return (char)(code + 0x60);
             }
             else
             {

@@ -298,7 +298,7 @@ namespace MPAtool2.ViewModel
                 attachIndex++;
 
                 //update the progress bar
-                attachProgress = (double)attachIndex / (double)attachIndexMax;
+                attachProgress = (double)attachIndex / attachIndexMax;
 
                 // When StopAttach has cleared the flag, the index still advances but nothing more
                 // starts, so the chain ends after the current picture.

@@ -213,8 +213,7 @@ namespace MPAtool2.ViewModel
             // Each save takes the next counter value, giving a new file name, e.g. Changes 6
             // becomes 7 and gives "Background7.jpg". Older files are kept until deleted.
             appsettings.Changes++; 
-            string metro = appsettings.Changes.ToString();
-            IsoStoreFileName = "Background"+ metro + ".jpg";
+            IsoStoreFileName = "Background"+ appsettings.Changes.ToString() + ".jpg";
 
 
             IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication();

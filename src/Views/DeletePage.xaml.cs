@@ -37,8 +37,6 @@ namespace MPAtool2.Views
             if (((ListBox)sender).SelectedIndex == -1)
                 return;
 
-            int index = ((ListBox)sender).SelectedIndex;
-
              // DeleteSelectedImage works from vm.deletePicture, so this must be set before that
              // call.
              vm.deletePicture = ((ListBox)sender).SelectedItem as FileBrowserData.ImageItem;
