@@ -1,6 +1,6 @@
 // Part of the phone stand-in: the host, which plays the phone's part for the app. It runs the
 // app on one UI thread, starts and ends it, shows its screen as text and reads the user's
-// actions, one a line (README.md, phone.md).
+// actions, one a line (README.md).
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
